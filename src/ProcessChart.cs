@@ -23,6 +23,7 @@ namespace CEchart
 		public ProcessChart()
 		{
 			InitializeComponent();
+			ProcessChart_Resize(this, EventArgs.Empty);
 			this.Paint += new PaintEventHandler(ProcessChart_Paint);
 		}
 
@@ -42,9 +43,9 @@ namespace CEchart
 			// One history slot per 2 px of chart width, plus 2; e.g. width 216 gives 110 slots, so
 			// points land about 2 px apart.
 			int ntTrackSize = pbChart.Width / 2 + 2;
-			// History is rebuilt, and all readings dropped, only when the slot count changes;
-			// height-only resizes keep the old grid bitmap.
-			if (m_prevTrackSize == ntTrackSize) return;
+			// History is rebuilt, and all readings dropped, when the slot count or the height changes;
+			// otherwise the old grid bitmap is kept.
+			if (m_prevTrackSize == ntTrackSize && m_scaleHeight == pbChart.Height) return;
 
 			TrackSize = ntTrackSize;
 			m_prevTrackSize = TrackSize;
@@ -85,9 +86,6 @@ namespace CEchart
 			}
 		}
 
-		/// <summary>
-		/// Needs a prior resize with nonzero width; before that the history and grid are null.
-		/// </summary>
 		public void AddValue(int NewVal)
 		{			
 			// Uses the unclamped reading, so values above 100 or below 0 size the bar beyond the
