@@ -43,14 +43,14 @@ namespace CEchart
 			// One history slot per 2 px of chart width, plus 2; e.g. width 216 gives 110 slots, so
 			// points land about 2 px apart.
 			int ntTrackSize = pbChart.Width / 2 + 2;
-			// History is rebuilt, and all readings dropped, when the slot count or the height changes;
-			// otherwise the old grid bitmap is kept.
-			if (m_prevTrackSize == ntTrackSize && m_scaleHeight == pbChart.Height) return;
+			// History is rebuilt, and all readings dropped, when the chart's size changes.
+			if (m_prevTrackSize == ntTrackSize && m_scaleHeight == pbChart.Height && m_scaleWidth == pbChart.Width) return;
 
 			TrackSize = ntTrackSize;
 			m_prevTrackSize = TrackSize;
 			m_scaleHeight = pbChart.Height;
 			m_scaleWidth = pbChart.Width;
+			Bitmap oldBase = m_baseChart, oldChart = m_curChart;
 			m_baseChart = new Bitmap(pbChart.Width, pbChart.Height);
 			Graphics grp = Graphics.FromImage(m_baseChart);
 			Pen p = new Pen(lblValue.BackColor);
@@ -68,6 +68,8 @@ namespace CEchart
 			p.Dispose();
 			m_curChart = m_baseChart;
 			pbChart.Image = m_baseChart;
+			if (oldChart != oldBase) oldChart.Dispose();
+			if (oldBase != null) oldBase.Dispose();
 		}
 		#endregion
 

@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Windows.Forms;
 using CEchart;
@@ -104,16 +105,21 @@ namespace CEchart.Tests
 		}
 
 		[Fact]
-		public void ResizeRebuildsOnlyWhenSlotCountOrHeightChanges()
+		public void ResizeRebuildsTheGridAtTheNewSize()
 		{
 			using (Form form = new Form())
 			{
 				ProcessChart chart = Host(form);
 				PictureBox pb = Chart(chart);
+				Image grid = pb.Image;
 				chart.AddValue(50);
 				Image drawn = pb.Image;
+				// A width change that keeps the slot count.
 				chart.Width += pb.Width % 2 == 0 ? 1 : -1;
-				Assert.Same(drawn, pb.Image);
+				AssertGrid(pb);
+				// The replaced bitmaps are disposed.
+				Assert.Throws<ArgumentException>(() => grid.Width);
+				Assert.Throws<ArgumentException>(() => drawn.Width);
 				chart.Height += 60;
 				AssertGrid(pb);
 				chart.Height -= 100;
