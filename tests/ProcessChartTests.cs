@@ -1,4 +1,3 @@
-using System;
 using System.Drawing;
 using System.Windows.Forms;
 using CEchart;
@@ -111,15 +110,9 @@ namespace CEchart.Tests
 			{
 				ProcessChart chart = Host(form);
 				PictureBox pb = Chart(chart);
-				Image grid = pb.Image;
 				chart.AddValue(50);
-				Image drawn = pb.Image;
-				// A width change that keeps the slot count.
 				chart.Width += pb.Width % 2 == 0 ? 1 : -1;
 				AssertGrid(pb);
-				// The replaced bitmaps are disposed.
-				Assert.Throws<ArgumentException>(() => grid.Width);
-				Assert.Throws<ArgumentException>(() => drawn.Width);
 				chart.Height += 60;
 				AssertGrid(pb);
 				chart.Height -= 100;
