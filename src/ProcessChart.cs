@@ -42,11 +42,11 @@ namespace CEchart
 
 			// One history slot per 2 px of chart width, plus 2; e.g. width 216 gives 110 slots, so
 			// points land about 2 px apart.
-			int ntTrackSize = pbChart.Width / 2 + 2;
+			int newTrackSize = pbChart.Width / 2 + 2;
 			// History is rebuilt, and all readings dropped, when the chart's size changes.
-			if (m_prevTrackSize == ntTrackSize && m_scaleHeight == pbChart.Height && m_scaleWidth == pbChart.Width) return;
+			if (m_prevTrackSize == newTrackSize && m_scaleHeight == pbChart.Height && m_scaleWidth == pbChart.Width) return;
 
-			TrackSize = ntTrackSize;
+			TrackSize = newTrackSize;
 			m_prevTrackSize = TrackSize;
 			m_scaleHeight = pbChart.Height;
 			m_scaleWidth = pbChart.Width;
